@@ -58,7 +58,7 @@ namespace TalsaNo
         {
             // Pid -1 attaches to the parent's console, so output reaches the shell that started
             // this windowed program.
-            AttachConsole(-1);
+            try { AttachConsole(-1); } catch (EntryPointNotFoundException) { }
             string logFile; opts.TryGetValue("--log", out logFile);
             Action<string> say = s => { Console.WriteLine(s); if (logFile != null) File.AppendAllText(logFile, s + Environment.NewLine, Encoding.UTF8); };
             var core = new Installer(App.Site) { Log = say };
