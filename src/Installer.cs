@@ -12,16 +12,16 @@ namespace TalsaNo
     class Installer
     {
         readonly string site;
-        public Manifest M; public Action<string> Log; public Func<string, bool> Ask;
+        public Manifest Manifest; public Action<string> Log; public Func<string, bool> Ask;
 
         public Installer(string site) { this.site = site; }
 
-        public async Task LoadManifest() => M = new JavaScriptSerializer().Deserialize<Manifest>(await new WebClient().DownloadStringTaskAsync(site + "manifest.json"));
+        public async Task LoadManifest() => Manifest = new JavaScriptSerializer().Deserialize<Manifest>(await new WebClient().DownloadStringTaskAsync(site + "manifest.json"));
 
         public async Task<List<string>> Install(GameDef game, string dir, List<ModDef> mods)
         {
             LoaderDef ld;
-            if (M.Loaders.TryGetValue(game.Loader, out ld) && !Check.Loader(dir, ld).Ok)
+            if (Manifest.Loaders.TryGetValue(game.Loader, out ld) && !Check.Loader(dir, ld).Ok)
             {
                 if (!Ask(game.Name + " needs " + ld.Name + " " + ld.Version + ".\nInstall it into " + dir + "?"))
                     throw new InstallException("Nothing installed.");

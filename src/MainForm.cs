@@ -38,20 +38,20 @@ namespace TalsaNo
         void Fill(Func<ModDef, bool> on)
         {
             list.Items.Clear();
-            foreach (var m in core.M.Mods)
+            foreach (var m in core.Manifest.Mods)
             {
-                var game = core.M.Game(m.Game);
+                var game = core.Manifest.Game(m.Game);
                 list.SetItemChecked(list.Items.Add(m.Id + " " + m.Version + ", " + game.Name + ": " + Check.StatusText(Check.Mod(Steam.Find(game), m))), on(m));
             }
         }
 
         async void Run(bool install)
         {
-            var on = list.CheckedIndices.Cast<int>().Select(i => core.M.Mods[i]).ToList();
+            var on = list.CheckedIndices.Cast<int>().Select(i => core.Manifest.Mods[i]).ToList();
             foreach (var m in on)
                 try
                 {
-                    var game = core.M.Game(m.Game);
+                    var game = core.Manifest.Game(m.Game);
                     string dir = Steam.Find(game) ?? throw new InstallException(game.Name + " wasn't found.");
                     var mods = new List<ModDef> { m };
                     foreach (var line in install ? await core.Install(game, dir, mods) : core.Remove(game, dir, mods)) core.Log("• " + line);

@@ -72,31 +72,31 @@ namespace TalsaNo
                 if (cmd == "register") { Links.TurnOn(say); say("Links on: " + Links.IsOn() + " -> " + App.SavedExe); return 0; }
                 if (cmd == "unregister") { Links.TurnOff(); say("Links on: " + Links.IsOn()); return 0; }
                 await core.LoadManifest();
-                say("Manifest: " + core.M.Mods.Count + " mods, installer " + core.M.InstallerVersion);
+                say("Manifest: " + core.Manifest.Mods.Count + " mods, installer " + core.Manifest.InstallerVersion);
                 if (cmd == "detect")
                 {
                     say("Steam libraries: " + string.Join(" | ", Steam.Libraries()));
-                    foreach (var g in core.M.Games)
+                    foreach (var g in core.Manifest.Games)
                     {
                         string d = Steam.Find(g);
-                        LoaderDef ld; core.M.Loaders.TryGetValue(g.Loader, out ld);
+                        LoaderDef ld; core.Manifest.Loaders.TryGetValue(g.Loader, out ld);
                         say(g.Name + ": " + (d ?? "not found") + " | " + Check.Loader(d, ld).Text);
                     }
                     say("RML core: " + (File.Exists(Check.RmlCore) ? Check.RmlCore : "not found"));
                     say("Links on: " + Links.IsOn());
                     return 0;
                 }
-                ModDef only = rest.Count > 1 ? core.M.Mod(rest[1]) : null;
+                ModDef only = rest.Count > 1 ? core.Manifest.Mod(rest[1]) : null;
                 string gameId;
                 // --game takes priority over the game named by the chosen mod.
-                var game = opts.TryGetValue("--game", out gameId) ? core.M.Game(gameId) : core.M.Game(only != null ? only.Game : null);
-                if (game == null) { say("Say which game with --game <id> (" + string.Join(", ", core.M.Games.Select(g => g.Id)) + ")."); return 2; }
+                var game = opts.TryGetValue("--game", out gameId) ? core.Manifest.Game(gameId) : core.Manifest.Game(only != null ? only.Game : null);
+                if (game == null) { say("Say which game with --game <id> (" + string.Join(", ", core.Manifest.Games.Select(g => g.Id)) + ")."); return 2; }
                 string gameDir = Resolve(opts, game);
                 if (cmd == "list")
                 {
-                    LoaderDef ld; core.M.Loaders.TryGetValue(game.Loader, out ld);
+                    LoaderDef ld; core.Manifest.Loaders.TryGetValue(game.Loader, out ld);
                     say(game.Name + " @ " + (gameDir ?? "not found") + " | " + Check.Loader(gameDir, ld).Text);
-                    foreach (var m in core.M.Mods.Where(m => m.Game == game.Id)) say("  " + m.Id + " " + m.Version + ": " + Check.StatusText(Check.Mod(gameDir, m)));
+                    foreach (var m in core.Manifest.Mods.Where(m => m.Game == game.Id)) say("  " + m.Id + " " + m.Version + ": " + Check.StatusText(Check.Mod(gameDir, m)));
                     return 0;
                 }
                 if (only == null) { say("Unknown mod. Use: list --game " + game.Id); return 2; }
